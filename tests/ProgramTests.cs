@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Net;
 using Xunit;
@@ -11,16 +12,16 @@ namespace Emu.OnlineInstaller.Tests
     {
         private static int RunMain(string[] args, out string error)
         {
-            TextWriter oldError = System.Console.Error;
+            TextWriter oldError = Console.Error;
             StringWriter writer = new StringWriter();
-            System.Console.SetError(writer);
+            Console.SetError(writer);
             try
             {
                 return Program.Main(args);
             }
             finally
             {
-                System.Console.SetError(oldError);
+                Console.SetError(oldError);
                 error = writer.ToString();
             }
         }
