@@ -76,19 +76,19 @@ namespace Emu.OnlineInstaller
             var now = DateTime.Now;
 
             // 認証サーバのパラメータ
-            Dictionary<string, string> adams = new Dictionary<string, string>();
-            adams.Add("maker", MAKER);
-            adams.Add("key", licenseKey);
-            adams.Add("version", appVersion);
-            adams.Add("guid", guid);
-            adams.Add("mode", "1");
+            Dictionary<string, string> parameters = new Dictionary<string, string>();
+            parameters.Add("maker", MAKER);
+            parameters.Add("key", licenseKey);
+            parameters.Add("version", appVersion);
+            parameters.Add("guid", guid);
+            parameters.Add("mode", "1");
 
             string requestDate = now.ToString("yyyy/MM/dd HH:mm:ss");
-            adams.Add("request_date", requestDate);
+            parameters.Add("request_date", requestDate);
 
             // 認証サーバに接続し、CSVを取得する
             string csv;
-            if (COMMON.WebAccess.GetStringByPost(host + path, adams, out csv) == false)
+            if (COMMON.WebAccess.GetStringByPost(host + path, parameters, out csv) == false)
             {
                 Reason = "認証サーバが応答しません。ライセンスの登録に失敗しました。\n時間を空けてもう一度実行してください。";
                 return false;
